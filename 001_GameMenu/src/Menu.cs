@@ -58,14 +58,14 @@ namespace GameMenu {
                 var imageOffsetX = xStart + (imageWidth * Convert.ToDouble(i-2));
                 // The selected level is drawn large below, so it is left out of the row.
                 if (TextureFiles[i] != currentItem) {
-                    GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _TextureDictionary[TextureFiles[i]], imageWidth * .9, imageHeight * .9, yOffset, imageOffsetX);
+                    GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _TextureDictionary[TextureFiles[i]], imageWidth * .9, imageHeight * .9, yOffset, imageOffsetX, null, false);
                 }
             }
             Gl.glColor4d(0,0,0,1);
-            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ShadowTextureId, bigImageWidth * 1.5 , bigImageHeight * 1.1, yOffset - 64, Convert.ToDouble(screenWidth) / 2);
+            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ShadowTextureId, bigImageWidth * 1.5 , bigImageHeight * 1.1, yOffset - 64, Convert.ToDouble(screenWidth) / 2, null, false);
             // Reset to white after the black shadow tint, or the large image would be drawn black.
             Gl.glColor4d(1,1,1,1);
-            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _TextureDictionary[currentItem], bigImageWidth * .9 , bigImageHeight * .9, yOffset - 16, Convert.ToDouble(screenWidth) / 2);
+            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _TextureDictionary[currentItem], bigImageWidth * .9 , bigImageHeight * .9, yOffset - 16, Convert.ToDouble(screenWidth) / 2, null, false);
 
         }
 

@@ -259,7 +259,7 @@ namespace _2dGlGame
                 typeof(GameMenu.Menu).Assembly,
                 typeof(GlHelpers.GlShapeHelper).Assembly
             },
-            ref _Textures);
+            out _Textures);
         }
 
         public virtual void ReSizeGLScene()

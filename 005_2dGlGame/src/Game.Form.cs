@@ -111,6 +111,7 @@ namespace _2dGlGame
             Tao.Platform.Windows.Kernel.SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
 
             this.FormBorderStyle = FormBorderStyle.None;
+            this.StartPosition = FormStartPosition.Manual;
             this.Width = width;
             this.Height = height;
 

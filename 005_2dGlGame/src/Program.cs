@@ -35,6 +35,7 @@ namespace _2dGlGame
             {
                 BackColor = Color.Black,
                 FormBorderStyle = FormBorderStyle.None,
+                StartPosition = FormStartPosition.Manual,
                 Width = width,
                 Height = height
             };

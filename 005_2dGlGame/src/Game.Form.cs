@@ -215,6 +215,9 @@ namespace _2dGlGame
 
         private void CompileAnimationFilesIntoVideo()
         {
+            // ffmpeg joins the frames in order at 25 a second. The video's name must not start
+            // with the frame prefix, or ClearAnimationFiles deletes it too.
+            System.Diagnostics.Process.Start("ffmpeg", string.Format("-y -loglevel error -framerate 25 -i {0}%06d.png -pix_fmt yuv420p recording.mp4", _VideoFilePrefix)).WaitForExit();
         }
 
         /// <summary>

@@ -66,8 +66,10 @@ namespace _2dGlGame
                 InitialiseGl();
             }
 
-            this.LostFocus += new EventHandler(GameForm_LostFocus);
-            this.GotFocus += new EventHandler(GameForm_GotFocus);
+            // Activation rather than keyboard focus: under a window manager Mono raises a LostFocus
+            // and GotFocus pair while activating the form, which left the game minimised at start.
+            this.Deactivate += new EventHandler(GameForm_LostFocus);
+            this.Activated += new EventHandler(GameForm_GotFocus);
 
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.GameForm_KeyDown);
 

@@ -376,8 +376,9 @@ namespace _2dGlGame.Level
         private double GetPlatformYBelow(double x, double y, double width)
         {
             // Picks the highest platform whose top is at or below y, within half a cell
-            // horizontally.
-            var platform = _Platforms.Where(platform => x > platform.X - _HalfCellWidth && x < platform.X + _HalfCellWidth)
+            // horizontally. A cell owns its left edge, so a unit exactly between two platform
+            // cells stands on the right one instead of falling through.
+            var platform = _Platforms.Where(platform => x >= platform.X - _HalfCellWidth && x < platform.X + _HalfCellWidth)
                                     .Where(platform => platform.Y + _HalfCellHeight <= y)
                                     .OrderByDescending(platform => platform.Y)
                                     .FirstOrDefault();

@@ -42,9 +42,10 @@ namespace GameTests
 
                 // Escape ends the splash early; Escape on the menu quits, both after a fade.
                 PressKey("Escape");
-                Thread.Sleep(6000);
+                Thread.Sleep(5500);
+                // The menu's dark bar along the top; the splash alone would still be black here.
                 Assert.False(game.HasExited);
-                Assert.NotEqual(Color.Black.ToArgb(), ScreenPixel(bounds.Width / 2, bounds.Height / 2).ToArgb());
+                Assert.InRange(ScreenPixel(5, 5).R, 30, 60);
                 PressKey("Escape");
                 Assert.True(game.WaitForExit(15000));
                 Assert.Equal(0, game.ExitCode);

@@ -363,6 +363,11 @@ namespace _2dGlGame
                 _BackingForm.Hide();
             }
 
+            // Hiding the backing form can take the keyboard focus from this form, so the pending
+            // messages run first and the focus is given back.
+            Application.DoEvents();
+            this.Focus();
+
             DateTime dateLastUpdate = DateTime.Now;
             var elapsed = new TimeSpan(0L);
             while (this.Win == null || this._FadeOut < 1d)

@@ -136,8 +136,45 @@ namespace Tao.Platform.Windows
             return true;
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XWindowAttributes
+        {
+            public int x, y, width, height, border_width, depth;
+            public IntPtr visual, root;
+            public int c_class, bit_gravity, win_gravity, backing_store;
+            public IntPtr backing_planes, backing_pixel;
+            public int save_under;
+            public IntPtr colormap;
+            public int map_installed, map_state;
+            public IntPtr all_event_masks, your_event_mask, do_not_propagate_mask;
+            public int override_redirect;
+            public IntPtr screen;
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern int XGetWindowAttributes(IntPtr display, IntPtr window, out XWindowAttributes attributes);
+
+        private const int IsViewable = 2;
+        private static readonly HashSet<IntPtr> SwappedWindows = new HashSet<IntPtr>();
+
+        /// <summary>
+        /// On Windows a shown window is on screen at once. Under X the window manager maps it a
+        /// little later, and a frame swapped before that is lost, so the first swap of each window
+        /// waits, two seconds at most, until the window can be seen. It pumps the forms' messages
+        /// meanwhile, which also sends Windows Forms' own map request to the X server.
+        /// </summary>
         public static bool SwapBuffers(IntPtr deviceContext)
         {
+            if (SwappedWindows.Add(deviceContext))
+            {
+                var giveUp = DateTime.Now.AddSeconds(2);
+                XWindowAttributes attributes;
+                while ((XGetWindowAttributes(Display, deviceContext, out attributes) == 0 || attributes.map_state != IsViewable) && DateTime.Now < giveUp)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+            }
             Glx.glXSwapBuffers(Display, deviceContext);
             return true;
         }

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Reflection;
 using _2dGlGame;
 using _2dGlGame.Level;
 using GlHelpers;
+using Tao.OpenGl;
 using Xunit;
 
 namespace GameTests
@@ -11,14 +13,61 @@ namespace GameTests
     public class GlHelpersTests
     {
         [Fact]
-        public void FramesAreCountedAlongRowsOfTheSheet()
+        public void FramesAreCountedAlongRowsOfTheSheetFromItsTop()
         {
             float x0, x1, y0, y1;
             TextureHelper.GetTextureCoordinates(31, 15, 8, out x0, out x1, out y0, out y1);
             Assert.Equal(1f / 15, x0, 5);
             Assert.Equal(2f / 15, x1, 5);
-            Assert.Equal(0.75f, y0, 5);
-            Assert.Equal(0.875f, y1, 5);
+            Assert.Equal(0.625f, y0, 5);
+            Assert.Equal(0.75f, y1, 5);
+            // The first row is the top of the image, not beyond it.
+            TextureHelper.GetTextureCoordinates(0, 8, 6, out x0, out x1, out y0, out y1);
+            Assert.Equal(5f / 6, y0, 5);
+            Assert.Equal(1f, y1, 5);
+        }
+
+        [Fact]
+        public void AWordIsDrawnFromEachCharactersCellOfTheFontSheet()
+        {
+            using (var splash = new SplashGameForm(null, 640, 480, 4))
+            using (var sheet = new Bitmap(15, 8))
+            {
+                // One pixel a cell of the 15 by 8 sheet, its red the cell number times two.
+                for (var cell = 0; cell < 120; cell++)
+                {
+                    sheet.SetPixel(cell % 15, cell / 15, Color.FromArgb(cell * 2, 0, 0));
+                }
+                var font = new int[1];
+                Gl.glGenTextures(1, font);
+                Gl.glBindTexture(Gl.GL_TEXTURE_2D, font[0]);
+                Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
+                Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
+                var data = TextureHelper.GetRgbaBitmapDataFromBitmap(sheet);
+                Gl.glTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGBA, 15, 8, 0, Gl.GL_RGBA, Gl.GL_UNSIGNED_BYTE, data.Scan0);
+                sheet.UnlockBits(data);
+
+                // Characters 640/42.8 wide and 480/19.2 high; the first is centred half the word's
+                // width left of x 320.
+                Gl.glClear(Gl.GL_COLOR_BUFFER_BIT);
+                WordHelper.ShowWord(font[0], "wxy", 640, 480, 320, 100, 1, 1, 1, 1, 1);
+                Assert.Equal(new[] { 85, 86, 87 }, new[] { 298, 313, 328 }.Select(x => Game.Pixel(x, 112)[0] / 2));
+            }
+        }
+
+        [Fact]
+        public void AHalfAndHalfLineIsAsLongAsAskedAndChangesColourAtItsPortion()
+        {
+            using (var splash = new SplashGameForm(null, 640, 480, 4))
+            {
+                // 200 pixels about x 320, the first quarter green, the rest red.
+                Gl.glClear(Gl.GL_COLOR_BUFFER_BIT);
+                GlShapeHelper.DrawUntexturedLineWithHalfHalfColours(640, 480, 200, 320, 100.5, new double[] { 0, 1, 0, 1 }, new double[] { 1, 0, 0, 1 }, 0.25);
+                Assert.Equal(new byte[] { 0, 255, 0 }, Game.Pixel(225, 100));
+                Assert.Equal(new byte[] { 255, 0, 0 }, Game.Pixel(275, 100));
+                Assert.Equal(new byte[] { 255, 0, 0 }, Game.Pixel(415, 100));
+                Assert.Equal(new byte[] { 0, 0, 0 }, Game.Pixel(425, 100));
+            }
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace GlHelpers
             // Setup fog.
             //
             Gl.glFogi(Gl.GL_FOG_MODE, Gl.GL_LINEAR);
-            Gl.glFogfv(Gl.GL_FOG_COLOR, new[] { red, green, blue });
+            Gl.glFogfv(Gl.GL_FOG_COLOR, new[] { red, green, blue, 1f });
             Gl.glFogf(Gl.GL_FOG_DENSITY, 0.001f);
             Gl.glHint(Gl.GL_FOG_HINT, Gl.GL_NICEST);
             Gl.glFogf(Gl.GL_FOG_START, 35);

@@ -319,7 +319,7 @@ namespace GlHelpers
             //
             Single centreAdjustmentX = -1;
             Single centreAdjustmentY = -1;
-            Single renderWidth = (Single)width / (Single)screenWidth;
+            Single renderWidth = ((Single)width / (Single)screenWidth) * 2;
             Single renderX = -renderWidth / 2 + (Single)centreX / (Single)screenWidth * 2;
             Single renderY = (Single)y / (Single)screenHeight * 2;
 

@@ -133,9 +133,10 @@ namespace GlHelpers
         }
 
         /// <summary>
-        /// Frames are counted left to right, then row by row: the remainder is the column and the
-        /// dividend the row. Example: frame 31 in a 15 by 8 sheet is column 1, row 2, giving X
-        /// 0.0667 to 0.1333 and Y 0.75 to 0.875. A framesWide of zero throws DivideByZeroException.
+        /// Frames are counted left to right, then row by row from the top of the image: the
+        /// remainder is the column and the dividend the row. Example: frame 31 in a 15 by 8 sheet is
+        /// column 1, row 2, giving X 0.0667 to 0.1333 and Y 0.625 to 0.75. A framesWide of zero
+        /// throws DivideByZeroException.
         /// </summary>
         public static void GetTextureCoordinates(Int32 frameNumber,
                                                  Int32 framesWide,
@@ -154,7 +155,7 @@ namespace GlHelpers
 
             texCoordX0 = (Single)remainder * singleFrameWidth;
             texCoordX1 = texCoordX0 + singleFrameWidth;
-            texCoordY0 = 1 - (Single)dividend * singleFrameHeight;
+            texCoordY0 = 1 - (Single)(dividend + 1) * singleFrameHeight;
             texCoordY1 = texCoordY0 + singleFrameHeight;
         }
 

@@ -166,7 +166,7 @@ namespace _2dGlGame.Level
 
                     GlHelpers.GlShapeHelper.DrawScreenOverlay(Width, Height, 0, 1, 0, 0.5);
                     Gl.glColor4d(0d, 0d, 0d, 1d);
-                    GlHelpers.GlShapeHelper.DrawTexturedQuad(this.Width, this.Height, _WinLoseTextureId, 220, 40, Height / 2, Width / 2, 1, 1, 2, false, null, false);
+                    GlHelpers.GlShapeHelper.DrawTexturedQuad(this.Width, this.Height, _WinLoseTextureId, 220, 40, Height / 2, Width / 2, 0, 1, 2, false, null, false);
                 }
                 else
                 {
@@ -181,7 +181,7 @@ namespace _2dGlGame.Level
 
                     GlHelpers.GlShapeHelper.DrawScreenOverlay(Width, Height, 1, 0, 0, 0.5);
                     Gl.glColor4d(0d, 0d, 0d, 1d);
-                    GlHelpers.GlShapeHelper.DrawTexturedQuad(this.Width, this.Height, _WinLoseTextureId, 90, 25, Height / 2, Width / 2, 2, 1, 2, false, null, false);
+                    GlHelpers.GlShapeHelper.DrawTexturedQuad(this.Width, this.Height, _WinLoseTextureId, 90, 25, Height / 2, Width / 2, 1, 1, 2, false, null, false);
                 }
             }
 

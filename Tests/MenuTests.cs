@@ -27,6 +27,11 @@ namespace GameTests
                 }
                 Input.Click(menu, 240, buttonY);
                 Assert.Equal(3, menu.Level);
+                // Straight from Play onto Prev, with no move between them: Prev still turns.
+                Input.Move(menu, 320, buttonY);
+                Input.Click(menu, 240, buttonY);
+                Assert.Equal(2, menu.Level);
+                Assert.Null(menu.Win);
 
                 Input.Click(menu, 320, buttonY);
                 Assert.True(menu.Win);

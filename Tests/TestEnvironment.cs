@@ -59,9 +59,14 @@ namespace GameTests
             Raise(control, "OnKeyUp", new KeyEventArgs(key));
         }
 
-        public static void Click(Control control, double x, double y)
+        public static void Move(Control control, double x, double y)
         {
             Raise(control, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)x, (int)y, 0));
+        }
+
+        public static void Click(Control control, double x, double y)
+        {
+            Move(control, x, y);
             Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)x, (int)y, 0));
             Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)x, (int)y, 0));
         }

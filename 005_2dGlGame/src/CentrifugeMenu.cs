@@ -80,6 +80,10 @@ namespace _2dGlGame
 
         private void CentrifugeMenu_MouseMove(object sender, MouseEventArgs e)
         {
+            this._isOverPlayButton = false;
+            this._isOverPrevButton = false;
+            this._isOverNextButton = false;
+
             // Hovering over Play only counts when the current level can be started.
             if ( this._PlayButton != null
                 && MouseHelper.IsOverRectangle( this._PlayButton.Value, e.X, e.Y ) 
@@ -101,9 +105,6 @@ namespace _2dGlGame
             else
             {
                 this.Cursor = Cursors.Default;
-                this._isOverPlayButton = false;
-                this._isOverPrevButton = false;
-                this._isOverNextButton = false;
             }
         }
 

@@ -275,7 +275,7 @@ namespace _2dGlGame
 
         private void InitialiseGl()
         {
-            Gl.glTexEnvi(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_INTERPOLATE);
+            Gl.glTexEnvi(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_MODULATE);
 
             Gl.glEnable(Gl.GL_BLEND);
             // Standard alpha blending, which the fade overlay and the win and lose overlays depend
@@ -306,10 +306,10 @@ namespace _2dGlGame
 
         private void TakeSnapshot(string fileName)
         {
-            var g = this.CreateGraphics();
+            using var g = this.CreateGraphics();
             var scr = Size;
-            var b = new System.Drawing.Bitmap(scr.Width, scr.Height, g);
-            var gt = System.Drawing.Graphics.FromImage(b);
+            using var b = new System.Drawing.Bitmap(scr.Width, scr.Height, g);
+            using var gt = System.Drawing.Graphics.FromImage(b);
 
             // Copies from the screen at the window's location, so anything lying on top of the
             // window is captured too.
@@ -333,10 +333,10 @@ namespace _2dGlGame
             // Swapping puts the drawn frame on screen, which is what CopyFromScreen reads.
             Tao.Platform.Windows.Gdi.SwapBuffers(_DeviceContextHandle);
 
-            var g = this.CreateGraphics();
+            using var g = this.CreateGraphics();
             var scr = Size;
-            var b = new System.Drawing.Bitmap(scr.Width, scr.Height, g);
-            var gt = System.Drawing.Graphics.FromImage(b);
+            using var b = new System.Drawing.Bitmap(scr.Width, scr.Height, g);
+            using var gt = System.Drawing.Graphics.FromImage(b);
 
             gt.CopyFromScreen(Location.X, Location.Y, 0, 0, scr);
 

@@ -113,9 +113,9 @@ namespace _2dGlGame.Level
                     // Neighbour bytes wrap across row ends, so column 0 sees the last pixel of the
                     // previous row. At the buffer's ends a pixel stands in for its own missing
                     // neighbour.
-                    var previousBlue = i > 4? argbValues[i-4] : blue;
-                    var previousGreen = i > 4 ? argbValues[i - 3] : green;
-                    var previousRed = i > 4 ? argbValues[i - 2] : red;
+                    var previousBlue = i >= 4? argbValues[i-4] : blue;
+                    var previousGreen = i >= 4 ? argbValues[i - 3] : green;
+                    var previousRed = i >= 4 ? argbValues[i - 2] : red;
 
                     var nextBlue = i < argbValues.Length-4? argbValues[i+4] : blue;
                     var nextGreen = i < argbValues.Length - 4 ? argbValues[i + 5] : green;

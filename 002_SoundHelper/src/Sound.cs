@@ -111,6 +111,11 @@ namespace SoundHelper
             // The device is read from the context before the context is destroyed, since it cannot
             // be read afterwards.
             IntPtr device = Tao.OpenAl.Alc.alcGetContextsDevice(_Context);
+            // A context that is still current can be neither destroyed nor closed with its device.
+            if (Tao.OpenAl.Alc.alcGetCurrentContext() == _Context)
+            {
+                Tao.OpenAl.Alc.alcMakeContextCurrent(IntPtr.Zero);
+            }
             Tao.OpenAl.Alc.alcDestroyContext(_Context);
             Tao.OpenAl.Alc.alcCloseDevice(device);
         }

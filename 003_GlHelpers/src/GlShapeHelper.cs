@@ -160,15 +160,15 @@ namespace GlHelpers
                 var leftX = Convert.ToInt32((screenWidth / 2) + (screenCoordX0 * screenWidth / 2));
                 var rightX = Convert.ToInt32((screenWidth / 2) + (screenCoordX1 * screenWidth / 2));
                 // Converts back to pixels and flips Y so 0 is the top of the window, as Rectangle
-                // expects; bottomY2 is therefore the larger value. Example: screenHeight 600 and
-                // screenCoordY0 -0.5 give 450. Convert.ToInt32 rounds halves to even.
-                var bottomY2 = Convert.ToInt32(screenHeight - ((screenHeight / 2) + (screenCoordY0 * screenHeight / 2)));
-                var topY = Convert.ToInt32(screenHeight - ((screenHeight / 2) + (screenCoordY1 * screenHeight / 2)));
+                // expects; windowBottomY is therefore the larger value. Example: screenHeight 600
+                // and screenCoordY0 -0.5 give 450. Convert.ToInt32 rounds halves to even.
+                var windowBottomY = Convert.ToInt32(screenHeight - ((screenHeight / 2) + (screenCoordY0 * screenHeight / 2)));
+                var windowTopY = Convert.ToInt32(screenHeight - ((screenHeight / 2) + (screenCoordY1 * screenHeight / 2)));
 
                 //
                 // Build our rect.
                 //
-                returnRectangle = new Rectangle(leftX, topY, rightX - leftX, bottomY2 - topY);
+                returnRectangle = new Rectangle(leftX, windowTopY, rightX - leftX, windowBottomY - windowTopY);
 
                 //
                 // Optionally show our rect co-ordinates.
@@ -179,7 +179,7 @@ namespace GlHelpers
                     // Integers formatted with "0.0" print a trailing ".0"; every character this
                     // produces, including '-', is in the font table.
                     WordHelper.ShowWord(fontTexture.Value, 
-                        string.Format("{0:0.0},{1:0.0}", leftX, bottomY2),
+                        string.Format("{0:0.0},{1:0.0}", leftX, windowBottomY),
                         screenWidth,
                         screenHeight,
                         (screenWidth / 2) + (screenCoordX0 * screenWidth / 2),
@@ -190,7 +190,7 @@ namespace GlHelpers
                         1,
                         1);
                     WordHelper.ShowWord(fontTexture.Value,
-                        string.Format("{0:0.0},{1:0.0}", rightX, topY),
+                        string.Format("{0:0.0},{1:0.0}", rightX, windowTopY),
                         screenWidth,
                         screenHeight,
                         (screenWidth / 2) + (screenCoordX1 * screenWidth / 2),
@@ -332,7 +332,7 @@ namespace GlHelpers
             // Split point, interpolated between the two ends: portionOfColour1 0.25 puts it a
             // quarter of the way from the left. 0 gives the colour1 segment zero length and 1 does
             // the same to the colour2 segment; values outside 0 to 1 land beyond the ends.
-            var temp = (Single)remainingColour * (Single)screenCoordX0 + (Single)portionOfColour1 * (Single)screenCoordX1;
+            var splitX = (Single)remainingColour * screenCoordX0 + (Single)portionOfColour1 * screenCoordX1;
 
             //
             // Untextured meshes need switched off while doing textured rendering.
@@ -348,10 +348,10 @@ namespace GlHelpers
             // GL_LINES joins vertices in pairs, so the split point is sent twice to give each
             // segment its own colour.
             Gl.glVertex2f(screenCoordX0, screenCoordY);
-            Gl.glVertex2f(temp, screenCoordY);
+            Gl.glVertex2f(splitX, screenCoordY);
 
             Gl.glColor4d(colour2[0], colour2[1], colour2[2], colour2[3]);
-            Gl.glVertex2f(temp, screenCoordY);
+            Gl.glVertex2f(splitX, screenCoordY);
             Gl.glVertex2f(screenCoordX1, screenCoordY);
 
             Gl.glEnd();

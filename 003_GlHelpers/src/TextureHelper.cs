@@ -151,11 +151,11 @@ namespace GlHelpers
 
             Int32 remainder;
             Math.DivRem(frameNumber, framesWide, out remainder);
-            Int32 dividend = (Int32)frameNumber / framesWide;
+            Int32 dividend = frameNumber / framesWide;
 
-            texCoordX0 = (Single)remainder * singleFrameWidth;
+            texCoordX0 = remainder * singleFrameWidth;
             texCoordX1 = texCoordX0 + singleFrameWidth;
-            texCoordY0 = 1 - (Single)(dividend + 1) * singleFrameHeight;
+            texCoordY0 = 1 - (dividend + 1) * singleFrameHeight;
             texCoordY1 = texCoordY0 + singleFrameHeight;
         }
 

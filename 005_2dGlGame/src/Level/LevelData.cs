@@ -97,31 +97,31 @@ namespace _2dGlGame.Level
                 // The whole locked buffer is copied. The loop reads 4 bytes per pixel, and the
                 // column counter assumes each row is exactly Width*4 bytes.
                 int bytes  = Math.Abs(levelPixelData.Stride) * levelPixelData.Height;
-                byte[] argbValues = new byte[bytes];
-                Marshal.Copy(curPixel, argbValues, 0, bytes);
+                byte[] rgbaValues = new byte[bytes];
+                Marshal.Copy(curPixel, rgbaValues, 0, bytes);
 
                 double xPosition = 0;
                 double yPosition = 0;
 
-                for (var i = 0; i < argbValues.Length; i += 4)
+                for (var i = 0; i < rgbaValues.Length; i += 4)
                 {
-                    var blue = argbValues[i];
-                    var green = argbValues[i + 1];
-                    var red = argbValues[i + 2];
-                    var alpha = argbValues[i + 3];
+                    var red = rgbaValues[i];
+                    var green = rgbaValues[i + 1];
+                    var blue = rgbaValues[i + 2];
+                    var alpha = rgbaValues[i + 3];
                     
                     // Neighbour bytes wrap across row ends, so column 0 sees the last pixel of the
                     // previous row. At the buffer's ends a pixel stands in for its own missing
                     // neighbour.
-                    var previousBlue = i >= 4? argbValues[i-4] : blue;
-                    var previousGreen = i >= 4 ? argbValues[i - 3] : green;
-                    var previousRed = i >= 4 ? argbValues[i - 2] : red;
+                    var previousRed = i >= 4? rgbaValues[i-4] : red;
+                    var previousGreen = i >= 4 ? rgbaValues[i - 3] : green;
+                    var previousBlue = i >= 4 ? rgbaValues[i - 2] : blue;
 
-                    var nextBlue = i < argbValues.Length-4? argbValues[i+4] : blue;
-                    var nextGreen = i < argbValues.Length - 4 ? argbValues[i + 5] : green;
-                    var nextRed = i < argbValues.Length - 4 ? argbValues[i + 6] : red;
+                    var nextRed = i < rgbaValues.Length-4? rgbaValues[i+4] : red;
+                    var nextGreen = i < rgbaValues.Length - 4 ? rgbaValues[i + 5] : green;
+                    var nextBlue = i < rgbaValues.Length - 4 ? rgbaValues[i + 6] : blue;
 
-                    var itemType = ColourMapper.GetLevelItemTypeByColour(blue, green, red, alpha);
+                    var itemType = ColourMapper.GetLevelItemTypeByColour(red, green, blue, alpha);
                     var isAnyKindOfPlatform = itemType == LevelItemType.Platform || itemType == LevelItemType.PlatformLeftEdge || itemType == LevelItemType.PlatformRightEdge ||  itemType == LevelItemType.Beam;
                     var isEntryOrExit = itemType == LevelItemType.Entry|| itemType == LevelItemType.Exit;
                     var isBeam = itemType == LevelItemType.Beam;
@@ -141,9 +141,9 @@ namespace _2dGlGame.Level
                             ScreenWidth = this.ScreenWidth,
                             ScreenHeight = this.ScreenHeight,
                             ItemType = itemType,
-                            Red = isAnyKindOfPlatform ? (byte)255 : itemType == LevelItemType.TileBottomRightEdge ? previousBlue : itemType == LevelItemType.Exit ? (byte)255 : itemType == LevelItemType.Entry ? (byte)64 : itemType == LevelItemType.TileBottomLeftEdge? nextBlue : isBeam? (byte)255 : blue,
+                            Red = isAnyKindOfPlatform ? (byte)255 : itemType == LevelItemType.TileBottomRightEdge ? previousRed : itemType == LevelItemType.Exit ? (byte)255 : itemType == LevelItemType.Entry ? (byte)64 : itemType == LevelItemType.TileBottomLeftEdge? nextRed : isBeam? (byte)255 : red,
                             Green = isAnyKindOfPlatform ? (byte)255 : itemType == LevelItemType.TileBottomRightEdge ? previousGreen : itemType == LevelItemType.Exit ? (byte)64 : itemType == LevelItemType.Entry ? (byte)255 : itemType == LevelItemType.TileBottomLeftEdge? nextGreen : isBeam ? (byte)255 : green,
-                            Blue = isAnyKindOfPlatform ? (byte)255 : itemType == LevelItemType.TileBottomRightEdge ? previousRed : itemType == LevelItemType.Exit ? (byte)64 : itemType == LevelItemType.Entry ? (byte)64 : itemType == LevelItemType.TileBottomLeftEdge? nextRed : isBeam ? (byte)255 : red,
+                            Blue = isAnyKindOfPlatform ? (byte)255 : itemType == LevelItemType.TileBottomRightEdge ? previousBlue : itemType == LevelItemType.Exit ? (byte)64 : itemType == LevelItemType.Entry ? (byte)64 : itemType == LevelItemType.TileBottomLeftEdge? nextBlue : isBeam ? (byte)255 : blue,
                             TextureId = textures[textureFileNames.IndexOf(ColourMapper.GetTextureFileNameByLevelItemType(itemType))],
                             X = x,
                             Y = y,

@@ -98,15 +98,15 @@ namespace _2dGlGame.Characters
                 // X is the centre and Y the bottom: a bullet counts inside X ± Width/2 and Y to Y
                 // + Height. Each hit costs 0.01, so 100 hits empty full health; HasHitTarget keeps
                 // a bullet from counting twice.
-                List<Bullet> striggedBullets = bullets.Where(b => !b.HasHitTarget && b.X >= X - Width / 2 && b.X <= X + Width / 2 && b.Y <= Y + Height && b.Y >= Y).ToList();
+                List<Bullet> strikingBullets = bullets.Where(b => !b.HasHitTarget && b.X >= X - Width / 2 && b.X <= X + Width / 2 && b.Y <= Y + Height && b.Y >= Y).ToList();
 
-                if (striggedBullets.Count() > 0)
+                if (strikingBullets.Count() > 0)
                 {
                     Green = 0;
                     Blue = 0;
                 }
 
-                striggedBullets.ForEach(bullet => { HealthPortion -= 0.01; bullet.HasHitTarget = true; });
+                strikingBullets.ForEach(bullet => { HealthPortion -= 0.01; bullet.HasHitTarget = true; });
             }
         }
 
@@ -132,8 +132,8 @@ namespace _2dGlGame.Characters
 
             if (!IsFalling)
             {
-                double? distanceToLeft = DistanceToVisbileType(allCharacters, false, type);
-                double? distanceToRight = DistanceToVisbileType(allCharacters, true, type);
+                double? distanceToLeft = DistanceToVisibleType(allCharacters, false, type);
+                double? distanceToRight = DistanceToVisibleType(allCharacters, true, type);
 
                 if (distanceToLeft != null && distanceToRight != null)
                 {
@@ -173,7 +173,7 @@ namespace _2dGlGame.Characters
             return valueReturned;
         }
 
-        private double? DistanceToVisbileType(List<LevelDataItem> allCharacters, bool toRight, Type type)
+        private double? DistanceToVisibleType(List<LevelDataItem> allCharacters, bool toRight, Type type)
         {
             // Exact type only, so subclasses do not match. Same line means within Height
             // vertically; items at the same X, including this one, are on neither side.

@@ -4,12 +4,12 @@ using _2dGlGame.Sprites;
 namespace _2dGlGame.Characters
 {
     /// <summary>
-    /// Enemy that cannot be killed; it fires a laser when a Viking is nearby.
+    /// Defender that cannot be killed; it fires a laser when a Viking is nearby.
     /// </summary>
     public class VikingLazer : Character
     {
         private bool _IsHazardDispensed = false;
-        private Sprites.VikingLazerSideSprite _VikingLazerSideSpriteSprite = new Sprites.VikingLazerSideSprite();
+        private Sprites.VikingLazerSideSprite _VikingLazerSideSprite = new Sprites.VikingLazerSideSprite();
 
         public VikingLazer(int[] textures, List<string> textureFileNames, SoundHelper.Sound sound)
             : base(textures, textureFileNames, sound)
@@ -18,22 +18,22 @@ namespace _2dGlGame.Characters
 
         public void Fall()
         {
-            this.SetCurrentAnimation(_VikingLazerSideSpriteSprite.FallAnimation);
+            this.SetCurrentAnimation(_VikingLazerSideSprite.FallAnimation);
         }
 
         public void DispenseHazard()
         {
-            this.SetCurrentAnimation(_VikingLazerSideSpriteSprite.ShootAnimation);
+            this.SetCurrentAnimation(_VikingLazerSideSprite.ShootAnimation);
         }
 
         public override void DoCharacterLogic(double elapsedSeconds, List<Level.LevelDataItem> allCharacters, List<Level.Bullet> bullets)
         {
             if (this.IsFalling)
             {
-                this.CurrentAnimation = _VikingLazerSideSpriteSprite.FallAnimation;
+                this.CurrentAnimation = _VikingLazerSideSprite.FallAnimation;
                 this.IsAnimationPaused = false;
             }
-            else if (RespondToNearbyType(typeof(Viking), _VikingLazerSideSpriteSprite.ShootAnimation, allCharacters))
+            else if (RespondToNearbyType(typeof(Viking), _VikingLazerSideSprite.ShootAnimation, allCharacters))
             {
                 this.IsAnimationPaused = false;
             }
@@ -44,7 +44,7 @@ namespace _2dGlGame.Characters
                 this.CurrentFrame = 8;
             }
 
-            if (CurrentAnimation == _VikingLazerSideSpriteSprite.ShootAnimation)
+            if (CurrentAnimation == _VikingLazerSideSprite.ShootAnimation)
             {
                 // Fires once per pass of the shoot animation. From frame 24 on, the flag blocks
                 // repeat shots, and it resets when the frame drops below 24 as the animation
@@ -70,7 +70,7 @@ namespace _2dGlGame.Characters
                     _IsHazardDispensed = false;
                 }
             }
-            else if (CurrentAnimation == _VikingLazerSideSpriteSprite.FallAnimation)
+            else if (CurrentAnimation == _VikingLazerSideSprite.FallAnimation)
             {
                 // Frames 32 and above wrap back by 23, so the fall loops over frames 9 to 31;
                 // frame 32 becomes 9.
@@ -116,12 +116,12 @@ namespace _2dGlGame.Characters
 
         public override Sprites.Animation DefaultAnimation
         {
-            get { return _VikingLazerSideSpriteSprite.ShootAnimation; }
+            get { return _VikingLazerSideSprite.ShootAnimation; }
         }
 
         public override List<Sprites.Sprite> Sprites
         {
-            get { return new List<Sprites.Sprite>() { this._VikingLazerSideSpriteSprite }; }
+            get { return new List<Sprites.Sprite>() { this._VikingLazerSideSprite }; }
         }
 
         public override bool IsKillable

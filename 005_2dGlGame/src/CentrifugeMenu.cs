@@ -260,17 +260,17 @@ namespace _2dGlGame
             // before.
             Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
 
-            GlHelpers.EnvironmentHelper.General2D( (double)this.Width, (double)this.Height );
+            GlHelpers.EnvironmentHelper.General2D( this.Width, this.Height );
 
             this.DrawClouds(elapsedSeconds);
 
-            GlHelpers.EnvironmentHelper.General3D((double)this.Width, (double)this.Height, 0.557f, 0.671f, 0.671f);
+            GlHelpers.EnvironmentHelper.General3D(this.Width, this.Height, 0.557f, 0.671f, 0.671f);
             
             Gl.glClear(Gl.GL_DEPTH_BUFFER_BIT);
             DrawCentrifuge(elapsedSeconds);
             Gl.glClear(Gl.GL_DEPTH_BUFFER_BIT);
 
-            GlHelpers.EnvironmentHelper.General2D((double)this.Width, (double)this.Height);
+            GlHelpers.EnvironmentHelper.General2D(this.Width, this.Height);
 
             DrawLogo();
             DrawButtons();

@@ -14,8 +14,8 @@ namespace _2dGlGame
     /// </summary>
     public abstract class GameForm : Form, IDisposable
     {
-        private nint _DeviceContextHandle;
-        private nint _RenderingContextHandle;
+        private IntPtr _DeviceContextHandle;
+        private IntPtr _RenderingContextHandle;
         private Form _BackingForm;
         private int[] _Textures;
 
@@ -319,7 +319,7 @@ namespace _2dGlGame
         }
 
         /// <summary>
-        /// This just gets an image of the gameforn
+        /// This just gets an image of the game form
         /// </summary>
         public void TakePicture(string fileName)
         {

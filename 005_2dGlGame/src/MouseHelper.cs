@@ -9,11 +9,7 @@ namespace _2dGlGame
         /// </summary>
         public static bool IsOverRectangle(Rectangle rectangle, double x, double y)
         {
-            bool returnValue = false;
-
-            returnValue = x > rectangle.Left && x < rectangle.Right && y > rectangle.Top && y < rectangle.Bottom;
-
-            return returnValue;
+            return x > rectangle.Left && x < rectangle.Right && y > rectangle.Top && y < rectangle.Bottom;
         }
     }
 }

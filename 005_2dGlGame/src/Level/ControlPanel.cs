@@ -83,9 +83,9 @@ namespace _2dGlGame.Level
             this._Difficulty = difficulty;
             // Button size follows screen width: a 1080-wide screen gives 40 by 40 buttons. The
             // labels sit at 1% of screen height.
-            this._WeaponWidth = (double)screenWidth / 27.0;
+            this._WeaponWidth = screenWidth / 27.0;
             this._WeaponHeight = this._WeaponWidth;
-            this._WeaponY = (double)screenHeight / 100.0;
+            this._WeaponY = screenHeight / 100.0;
 
             DefinePanelPolygons();
             DefineMoneyPolygons();
@@ -175,8 +175,8 @@ namespace _2dGlGame.Level
         {
             if (_LevelForm.LevelData.Win == null)
             {
-                this._MouseX = (double)e.X;
-                this._MouseY = (double)e.Y;
+                this._MouseX = e.X;
+                this._MouseY = e.Y;
 
                 // Hovering is ignored while dragging or paused, so nothing can be picked up then.
                 // The first matching rectangle wins, checked in the order Gun, BioHazard, Laser,
@@ -289,10 +289,7 @@ namespace _2dGlGame.Level
             }
 
             // The icon sits at three times the label height, so it appears above its price.
-            Rectangle? rc = GlHelpers.GlShapeHelper.DrawTexturedQuad(this._ScreenWidth, this._ScreenHeight, this._WeaponsTextureId, this._WeaponWidth, this._WeaponHeight, this._WeaponY * 3, weaponX, frame, 2, 2, false, this._FontTextureId, getRectangle);
-
-            return rc;
-
+            return GlHelpers.GlShapeHelper.DrawTexturedQuad(this._ScreenWidth, this._ScreenHeight, this._WeaponsTextureId, this._WeaponWidth, this._WeaponHeight, this._WeaponY * 3, weaponX, frame, 2, 2, false, this._FontTextureId, getRectangle);
         }
 
         public void Draw()
@@ -382,7 +379,7 @@ namespace _2dGlGame.Level
             }
         }
 
-        private void ShowMousePossition()
+        private void ShowMousePosition()
         {
             string actionName = (this._ButtonBeneathCursor.HasValue ? this._ButtonBeneathCursor.Value.ToString() : "None");
             string text = string.Format("{0}, {1}... {2}", this._MouseX, this._MouseY, actionName);

@@ -72,16 +72,16 @@ namespace _2dGlGame
         /// </summary>
         private static bool ShowGameForm(GameForm gameForm)
         {
-            var terminationOrderReceived = false;
+            var win = false;
             using (gameForm)
             {
                 if (gameForm.IsValid)
                 {
-                    terminationOrderReceived = gameForm.Play();
+                    win = gameForm.Play();
                 }
             }
             GC.Collect();
-            return terminationOrderReceived;
+            return win;
         }
 
     }

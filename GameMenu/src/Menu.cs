@@ -70,11 +70,11 @@ namespace GameMenu {
         }
 
         private void ShowControls(int screenWidth, int screenHeight, double yOffset) {
-            var xCenter = Convert.ToDouble(screenWidth);
+            var width = Convert.ToDouble(screenWidth);
             // Three icons, 80 apart, centred at half the screen width.
-            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, xCenter / 2 - 80 , 0, 2, 2, false, null, true);
-            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, xCenter / 2, 2, 2, 2, false, null, true);
-            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, xCenter / 2 + 80 , 1, 2, 2, false, null, true);
+            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, width / 2 - 80 , 0, 2, 2, false, null, true);
+            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, width / 2, 2, 2, 2, false, null, true);
+            GlShapeHelper.DrawTexturedQuad(screenWidth, screenHeight, _ControlTextureId, 64, 64, yOffset, width / 2 + 80 , 1, 2, 2, false, null, true);
         }
 
         private void LoadTextureDictionary(int[] textures, List<string> textureFileNames) {
